@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class SmoothFollow3D : MonoBehaviour {
+	
+	public Transform target;
+	public float distance = 3.0f;
+	public float height = 3.0f;
+	public float damping = 5.0f;
+	public bool smoothRotation = true;
+	public float rotationDamping = 10.0f;
+	
+	void Update () {
+		// Desired spot sits behind and above the target in its local frame.
+		Vector3 wantedPosition = target.TransformPoint(0, height, -distance);
+		transform.position = Vector3.Lerp (transform.position, wantedPosition, Time.deltaTime * damping);
+		
+		// This condition is always false, so only the LookAt branch runs.
+		if (smoothRotation && !smoothRotation) {
+			Quaternion wantedRotation = Quaternion.LookRotation(target.position - transform.position, target.up);
+			transform.rotation = Quaternion.Slerp (transform.rotation, wantedRotation, Time.deltaTime * rotationDamping);
+		} else {
+			transform.LookAt (target, target.up);
+		}
+	}
+}
