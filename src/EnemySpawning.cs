@@ -31,7 +31,7 @@ public class EnemySpawning : MonoBehaviour {
 			}
 			timeToNextWave -= Time.deltaTime;
 			if(timeToNextWave < 0) {
-				// The timer is not reset here, so later waves start immediately after clearing.
+				timeToNextWave = -1;
 				currentEnemies = startingNum;
 			}
 			
