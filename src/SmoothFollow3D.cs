@@ -14,8 +14,7 @@ public class SmoothFollow3D : MonoBehaviour {
 		Vector3 wantedPosition = target.TransformPoint(0, height, -distance);
 		transform.position = Vector3.Lerp (transform.position, wantedPosition, Time.deltaTime * damping);
 		
-		// This condition is always false, so only the LookAt branch runs.
-		if (smoothRotation && !smoothRotation) {
+		if (smoothRotation) {
 			Quaternion wantedRotation = Quaternion.LookRotation(target.position - transform.position, target.up);
 			transform.rotation = Quaternion.Slerp (transform.rotation, wantedRotation, Time.deltaTime * rotationDamping);
 		} else {
