@@ -85,7 +85,8 @@ namespace UnityEngine {
 	public class Object {
 		// A copy in the scene, with the same name and tag, each component copied with its fields.
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			GameObject from = original as GameObject ?? ((Component)(Object)original).gameObject, copy = new GameObject(from.name) { tag = from.tag };
+			Component part = original as Component;
+			GameObject from = part?.gameObject ?? original as GameObject, copy = new GameObject(from.name) { tag = from.tag };
 			copy.components.Clear();
 			foreach (Component c in from.components) {
 				Component k = (Component)c.MemberwiseClone();
@@ -95,7 +96,7 @@ namespace UnityEngine {
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
 			Engine.scene.Add(copy);
-			return original is GameObject ? (T)(Object)copy : (T)(Object)copy.components[from.components.IndexOf((Component)(Object)original)];
+			return (T)(part == null ? copy : (Object)copy.components[from.components.IndexOf(part)]);
 		}
 		// Removed at the end of the frame.
 		public static void Destroy(Object obj) => Engine.destroyed.Add((GameObject)obj);
