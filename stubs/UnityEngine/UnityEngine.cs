@@ -85,8 +85,7 @@ namespace UnityEngine {
 	public class Object {
 		// A copy in the scene, with the same name and tag, each component copied with its fields.
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			Component part = original as Component;
-			GameObject from = part?.gameObject ?? original as GameObject, copy = new GameObject(from.name) { tag = from.tag };
+			GameObject from = original.owner, copy = new GameObject(from.name) { tag = from.tag };
 			copy.components.Clear();
 			foreach (Component c in from.components) {
 				Component k = (Component)c.MemberwiseClone();
@@ -96,12 +95,14 @@ namespace UnityEngine {
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
 			Engine.scene.Add(copy);
-			return (T)(part == null ? copy : (Object)copy.components[from.components.IndexOf(part)]);
+			return (T)(original is Component part ? copy.components[from.components.IndexOf(part)] : (Object)copy);
 		}
 		// Removed at the end of the frame.
 		public static void Destroy(Object obj) => Engine.destroyed.Add((GameObject)obj);
 		// False for null and for a removed object.
-		public static implicit operator bool(Object o) => o != null && !(o as GameObject ?? ((Component)o).gameObject).removed;
+		public static implicit operator bool(Object o) => o != null && !o.owner.removed;
+		// The GameObject that this is, or that this component is on.
+		internal GameObject owner => this as GameObject ?? ((Component)this).gameObject;
 	}
 
 	public class GameObject : Object {
