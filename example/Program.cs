@@ -28,8 +28,7 @@ static class Program {
 		GameObject bullet = new GameObject("Bullet");
 		bullet.AddComponent<Rigidbody>();
 		bullet.AddComponent<Collider>();
-		ProjMovement proj = bullet.AddComponent<ProjMovement>();
-		proj.range = 40;
+		bullet.AddComponent<ProjMovement>().range = 40;
 
 		GameObject tower = new GameObject("Tower");
 		tower.AddComponent<Rigidbody>();
