@@ -29,7 +29,7 @@ public class MoveObject : MonoBehaviour {
 		// Thrust is added along facing, then speed is reprojected onto the facing so the ship
 		// never drifts sideways.
 		rigidbody.velocity += dir * accel * Input.GetAxis("Vertical");
-		dir *= rigidbody.velocity.magnitude;
+		dir *= Mathf.Sign(Vector3.Dot(rigidbody.velocity, dir)) * rigidbody.velocity.magnitude;
 		rigidbody.velocity = dir;
 		if(Input.GetMouseButtonDown(0)) {
 			// Towers cost gold; a failed withdrawal places nothing.

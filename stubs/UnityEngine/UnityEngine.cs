@@ -21,6 +21,7 @@ namespace UnityEngine {
 		public void Normalize() { this = normalized; }
 		public static float Distance(Vector3 a, Vector3 b) => N.Vector3.Distance(a.n, b.n);
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => Of(N.Vector3.Lerp(a.n, b.n, Math.Clamp(t, 0, 1)));
+		public static float Dot(Vector3 a, Vector3 b) => N.Vector3.Dot(a.n, b.n);
 		public static Vector3 Cross(Vector3 a, Vector3 b) => Of(N.Vector3.Cross(a.n, b.n));
 		public static Vector3 operator +(Vector3 a, Vector3 b) => Of(a.n + b.n);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => Of(a.n - b.n);
@@ -58,6 +59,7 @@ namespace UnityEngine {
 	public static class Mathf {
 		public const float Infinity = float.PositiveInfinity;
 		public static float Sqrt(float f) => MathF.Sqrt(f);
+		public static float Sign(float f) => f >= 0 ? 1 : -1;
 	}
 
 	public static class Random {
