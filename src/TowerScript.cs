@@ -97,7 +97,7 @@ public class TowerScript : MonoBehaviour {
                 burstCountDown--;
                 // With burst 80 and 4 bullets, a shot fires when the burst counter hits 60, 40, 20
                 // and 0.
-                float modSpeed = (float)burstCooldown / (float)numBullets;
+                float modSpeed = burstCooldown / numBullets;
                 if (burstCountDown % modSpeed == 0f) {
                     Vector3 pos = transform.position
                             + transform.TransformDirection(Vector3.forward) * distFront;
