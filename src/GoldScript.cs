@@ -24,7 +24,7 @@ public class GoldScript : MonoBehaviour {
 		return false;
 	}
 	public void Deposit() {
-		// Each kill adds a flat goldPerEnemy regardless of the amount passed.
+		// Each kill adds a flat goldPerEnemy.
 		currentGold += goldPerEnemy;
 	}
 }
