@@ -90,9 +90,9 @@ namespace UnityEngine {
 			GameObject from = original.owner, copy = new GameObject(from.name) { tag = from.tag };
 			copy.components.Clear();
 			foreach (Component c in from.components) {
-				Component k = (Component)c.MemberwiseClone();
-				k.gameObject = copy;
-				copy.components.Add(k);
+				Component clone = (Component)c.MemberwiseClone();
+				clone.gameObject = copy;
+				copy.components.Add(clone);
 			}
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
