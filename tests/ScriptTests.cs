@@ -5,9 +5,9 @@ using Xunit;
 // The stand-in engine's state is static: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test builds the objects its job needs as a scene would, runs frames and reads what the scripts did.
-public class JobTests {
-	public JobTests() { Engine.Clear(); }
+// Each test builds the objects it needs as a scene would, runs frames and reads what the scripts did.
+public class ScriptTests {
+	public ScriptTests() { Engine.Clear(); }
 
 	static GameObject Prefab(string tag) => new GameObject(tag) { tag = tag };
 	static T Spawn<T>(T prefab, Vector3 at) where T : UnityEngine.Object => UnityEngine.Object.Instantiate(prefab, at, Quaternion.identity);
